@@ -289,6 +289,23 @@ namespace ZenraDex
         #endregion
 
         #region Document Event Handlers
+        /// <summary>
+        /// Hands WordUtil the check-in and insert buttons (2003 = command bar, 2007 = ribbon), follows
+        /// the active document and sets the first state.
+        /// </summary>
+        private void OnAddinModuleStartupComplete(object sender, EventArgs e)
+        {
+            WordUtil.checkinCheckoutButton2003 = this.adxCommandBarCheckinCheckoutButton;
+            WordUtil.insertFromLibraryButton2003 = this.adxCommandBarInsertFromLibraryButton;
+            WordUtil.checkinCheckoutButton2007 = this.adxRibbonCheckinCheckoutButton;
+            WordUtil.insertFromLibraryButton2007 = this.adxRibbonInsertFromLibraryButton;
+
+            var wordEvents = (Microsoft.Office.Interop.Word.Application)WordApp;
+            wordEvents.DocumentChange += new ApplicationEvents4_DocumentChangeEventHandler(OnDocumentChange);
+            wordEvents.DocumentOpen += new ApplicationEvents4_DocumentOpenEventHandler(OnDocumentOpen);
+            WordUtil.SetButtonState();
+        }
+
         // Events to appear to user
         private void OnDocumentChange()
         {
