@@ -488,12 +488,8 @@ namespace ZenraDex
                         {
                             openDuration[oldDocID].Stop();
                             // The stopwatch is stopped before reading so the recorded time stops
-                            // at checkin. ElapsedTicks counts Stopwatch ticks at
-                            // Stopwatch.Frequency, while the TimeSpan constructor reads 100 ns
-                            // ticks, so the two agree only when Frequency is 10,000,000; at a
-                            // frequency of 3,000,000, for example, 3,000,000 ticks is one real
-                            // second but becomes 0.3 seconds here.
-                            costObject.OpenedDuration = new TimeSpan(openDuration[oldDocID].ElapsedTicks);
+                            // at checkin.
+                            costObject.OpenedDuration = openDuration[oldDocID].Elapsed;
                         }
 
                         // An empty format from the bridge falls back to "Drafting {0}", where {0}
@@ -813,10 +809,8 @@ namespace ZenraDex
                     if (openDuration.ContainsKey(documentId))
                     {
                         openDuration[documentId].Stop();
-                        // As in checkin, the stopwatch is stopped before reading, and ElapsedTicks
-                        // is read as TimeSpan ticks, which holds only when Stopwatch.Frequency is
-                        // 10,000,000.
-                        costObject.OpenedDuration = new TimeSpan(openDuration[documentId].ElapsedTicks);
+                        // As in checkin, the stopwatch is stopped before reading.
+                        costObject.OpenedDuration = openDuration[documentId].Elapsed;
                     }
 
                     var narrationFormat = proxy.TimeEntryFormatString();

@@ -43,6 +43,22 @@ namespace ZenraDex.Tests
             return Path.Combine(new[] { Store }.Concat(parts).ToArray());
         }
 
+        /// <summary>Sets key=value in a store file such as settings.txt or documents/1.txt.</summary>
+        public void Set(string file, string key, string value)
+        {
+            var lines = File.ReadAllLines(StorePath(file)).Where(l => !l.StartsWith(key + "="));
+            File.WriteAllLines(StorePath(file), lines.Concat(new[] { key + "=" + value }));
+        }
+
+        /// <summary>The sample document checked out to this user; returns its editable copy.</summary>
+        public string CheckedOut()
+        {
+            Set("documents/1.txt", "checkedoutby", Environment.UserName);
+            var editable = StorePath("work", "1-0", "1", "Lease.txt");
+            File.Copy(StorePath("documents", "1", "1-0"), editable);
+            return editable;
+        }
+
         public Word.Document Open(string path)
         {
             object missing = Type.Missing;
