@@ -18,7 +18,7 @@ namespace ZenraDex.Tests
                 host.Word.Selection.TypeText("Signed.");
                 host.SetCost("Yes");
                 string offered = null;
-                host.Click("Checkin", dialog =>
+                host.Click(host.CheckinCheckoutButton, dialog =>
                 {
                     offered = dialog.Version + "/" + dialog.Status;
                     dialog.Controls["version"].Text = "Signed";
@@ -48,7 +48,7 @@ namespace ZenraDex.Tests
                 host.Set("settings.txt", "taldaren.word.close.on.last.checkin", "True");
                 host.Open(host.CheckedOut());
                 host.SetCost("No");
-                host.Click("Checkin");
+                host.Click(host.CheckinCheckoutButton);
 
                 Assert.Empty(host.Shown);
                 Assert.Equal("1-1|First draft|1|", File.ReadAllLines(host.StorePath("documents", "1", "history.txt")).Last());
@@ -64,7 +64,7 @@ namespace ZenraDex.Tests
             {
                 var document = host.Open(host.CheckedOut());
                 host.Word.Selection.TypeText("Unsaved.");
-                host.Click("Checkin");
+                host.Click(host.CheckinCheckoutButton);
 
                 Assert.IsType<DocumentVersionCheckInDialog>(host.Shown.Single());
                 Assert.Same(document, host.Word.ActiveDocument);
@@ -82,13 +82,13 @@ namespace ZenraDex.Tests
                 host.Set("documents/1.txt", "checkedoutby", string.Empty);
                 var document = host.Open(editable);
                 Environment.SetEnvironmentVariable("BRIDGE_STORE", host.StorePath("missing"));
-                host.Click("Checkin");
+                host.Click(host.CheckinCheckoutButton);
                 Assert.Single(host.Shown);
                 Assert.Same(document, host.Word.ActiveDocument);
 
                 Environment.SetEnvironmentVariable("BRIDGE_STORE", host.Store);
                 host.Set("settings.txt", "taldaren.checkin.dialog", "False");
-                host.Click("Checkin");
+                host.Click(host.CheckinCheckoutButton);
                 Assert.Equal(2, host.Shown.Count);
                 Assert.Equal(0, host.Word.Documents.Count);
                 Assert.False(File.Exists(host.StorePath("documents", "1", "1-1")));
@@ -101,7 +101,7 @@ namespace ZenraDex.Tests
             using (var host = new Host())
             {
                 host.Open(host.ReadOnlyCopy);
-                host.Click("Checkout");
+                host.Click(host.CheckinCheckoutButton);
 
                 Assert.Empty(host.Shown);
                 Assert.False(host.Word.ActiveDocument.ReadOnly);
@@ -125,7 +125,7 @@ namespace ZenraDex.Tests
                 {
                     refuse(host);
                     host.Open(host.ReadOnlyCopy);
-                    host.Click("Checkout");
+                    host.Click(host.CheckinCheckoutButton);
 
                     Assert.Single(host.Shown);
                     Assert.True(host.Word.ActiveDocument.ReadOnly);

@@ -71,16 +71,17 @@ namespace ZenraDex.Tests
         }
 
         public ADXRibbonButton CheckinCheckoutButton { get { return Controls<ADXRibbonButton>()[0]; } }
+        public ADXRibbonButton FileButton { get { return Controls<ADXRibbonButton>()[1]; } }
+        public ADXRibbonButton InsertFromLibraryButton { get { return Controls<ADXRibbonButton>()[2]; } }
 
         public void SetCost(string text)
         {
             Controls<ADXRibbonComboBox>().Single().Text = text;
         }
 
-        /// <summary>Clicks the ribbon button with that caption.</summary>
-        public void Click(string caption, Action<DocumentVersionCheckInDialog> answer = null)
+        public void Click(ADXControl control, Action<DocumentVersionCheckInDialog> answer = null)
         {
-            Answering(() => Controls<ADXRibbonButton>().First(b => b.Caption == caption).PerformClick(), answer);
+            Answering(control.PerformClick, answer);
         }
 
         /// <summary>Runs the action; each window it opens is recorded, then answered or closed.</summary>

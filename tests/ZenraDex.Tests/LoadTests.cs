@@ -40,7 +40,7 @@ namespace ZenraDex.Tests
                 var loose = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
                 File.WriteAllText(loose, "text");
                 var button = host.CheckinCheckoutButton;
-                var insert = host.Controls<ADXRibbonButton>()[2];
+                var insert = host.InsertFromLibraryButton;
 
                 host.Open(editable);
                 Assert.Equal("Checkin", button.Caption);
