@@ -10,7 +10,7 @@ namespace AddinExpress.MSO
     public enum ADXOfficeHostApp { ohaWord = 1 }
     public enum ADXRibbons { msrWordDocument = 1 }
     public enum ADXMsoButtonStyle { msoButtonIconAndCaption = 3, msoButtonIconAndWrapCaptionBelow = 15 }
-    public enum ADXRibbonXControlSize { Regular, Large }
+    public enum ADXRibbonXControlSize { Large = 1 }
 
     public delegate void ADXClick_EventHandler(object sender);
     public delegate void ADXRibbonOnAction_EventHandler(object sender, IRibbonControl control, bool pressed);

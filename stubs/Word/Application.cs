@@ -13,9 +13,9 @@ namespace Microsoft.Office.Interop.Word
     public delegate void ApplicationEvents4_WindowActivateEventHandler(Document Doc, Window Wn);
     public delegate void ApplicationEvents4_WindowDeactivateEventHandler(Document Doc, Window Wn);
 
-    public enum WdSaveOptions { wdDoNotSaveChanges = 0, wdPromptToSaveChanges = -2, wdSaveChanges = -1 }
-    public enum WdFindWrap { wdFindStop = 0, wdFindContinue = 1, wdFindAsk = 2 }
-    public enum WdReplace { wdReplaceNone = 0, wdReplaceOne = 1, wdReplaceAll = 2 }
+    public enum WdSaveOptions { wdDoNotSaveChanges = 0, wdSaveChanges = -1 }
+    public enum WdFindWrap { wdFindContinue = 1 }
+    public enum WdReplace { wdReplaceAll = 2 }
 
     public interface _Application
     {

@@ -131,7 +131,6 @@ namespace Microsoft.Office.Core
 {
     public class DocumentProperty
     {
-        public string Name { get; internal set; }
         public object Value { get; set; }
     }
 
@@ -156,7 +155,7 @@ namespace Microsoft.Office.Core
         {
             DocumentProperty property;
             if (!items.TryGetValue(Name, out property))
-                items[Name] = property = new DocumentProperty { Name = Name };
+                items[Name] = property = new DocumentProperty();
             property.Value = Value;
             return property;
         }
