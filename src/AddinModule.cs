@@ -770,7 +770,6 @@ namespace ZenraDex
                     }
 
                     WordUtil.Application.Documents.Open(filePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
-                    return;
                 }
                 else if (result == RecommendationFilingResult.NoResponse)
                 {
@@ -785,6 +784,9 @@ namespace ZenraDex
                 }
                 else
                 {
+                    // A cancelled filing reopens the document; a never-saved one's temp copy is its
+                    // only copy, so it is kept out of the cleanup and reopened.
+                    _cancelFiles.Remove(fileLocaton);
                     if (_cancelFiles.Count > 0)
                     {
                         foreach (var file in _cancelFiles)
@@ -800,6 +802,9 @@ namespace ZenraDex
                         }
                         _cancelFiles.Clear();
                     }
+
+                    WordUtil.Application.Documents.Open(File.Exists(filePath) ? filePath : fileLocaton, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                    return;
                 }
 
                 if (String.Compare(this.costOnCheckInDropDown.Text, "yes", true) == 0)

@@ -28,11 +28,14 @@ namespace ZenraDex.Tests
             using (var host = new Host())
             {
                 OpenLetter(host, "matternumber", "M0002").BuiltInDocumentProperties["Title"].Value = "Advice";
+                host.SetCost("yes");
                 host.Click(host.FileButton);
 
                 Assert.Empty(host.Shown);
                 Assert.Subset(NewRecord(host).ToHashSet(), new[] { "name=Advice.txt", "infoid=2", "folderid=0", "version=1-0" }.ToHashSet());
-                Assert.EndsWith(@"\Letter.txt", host.Word.ActiveDocument.FullName);
+                Assert.EndsWith(@"\work\1-0\2\Advice.txt", host.Word.ActiveDocument.FullName);
+                var entry = File.ReadAllLines(host.StorePath("timeentries.txt")).Single().Split('|');
+                Assert.Equal(new[] { "2", "Drafting Advice" }, new[] { entry[1], entry[3] });
             }
             using (var host = new Host())
             {
@@ -46,7 +49,7 @@ namespace ZenraDex.Tests
         }
 
         [Fact]
-        public void FileAsFilesANeverSavedDocumentAndReopensItsTempCopy()
+        public void FileAsFilesANeverSavedDocumentAndOpensTheFiledCopy()
         {
             using (var host = new Host())
             {
@@ -55,7 +58,7 @@ namespace ZenraDex.Tests
                 host.Click(host.FileButton);
 
                 Assert.Contains("name=Document1", NewRecord(host));
-                Assert.StartsWith(Path.GetTempPath().Replace('/', '\\'), host.Word.ActiveDocument.FullName);
+                Assert.EndsWith(@"\work\1-0\2\Document1", host.Word.ActiveDocument.FullName);
                 Assert.Equal("Dear client,", host.Word.ActiveDocument.Content.Text);
             }
         }
