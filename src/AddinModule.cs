@@ -440,12 +440,14 @@ namespace ZenraDex
                     // and untouched.
                     if (checkinComment.ShowDialog() != DialogResult.OK)
                     {
+                        checkinComment.Dispose();
                         return;
                     }
 
                     dialogVersionTagText = checkinComment.Version;
                     dialogMessageCommentText = checkinComment.Comment;
                     dialogStatusTagNumber = checkinComment.Status;
+                    checkinComment.Dispose();
                 }
 
                 // The document is saved and then closed without saving, so the file on disk holds
@@ -469,11 +471,13 @@ namespace ZenraDex
                     }
                     else if (result == CheckinCheckoutResult.NoResponse)
                     {
+                        WordUtil.Application.Documents.Open(filePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                         MessageBox.Show(String.Format("It was not possible to checkin this document. Please check to ensure that {0} is currently running.", "Practice Evolve"));
                         return;
                     }
                     else if (result == CheckinCheckoutResult.NotCheckedOut)
                     {
+                        WordUtil.Application.Documents.Open(filePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                         MessageBox.Show("This document is currently not checked out by you.");
                         return;
                     }
@@ -1048,11 +1052,11 @@ namespace ZenraDex
             }
             catch (Exception ex) { }
 
-            WordUtil.Application.ActiveDocument.Close(WdSaveOptions.wdDoNotSaveChanges);
-            // Convert.ToInt32 throws if either property is missing or not a number, after the
-            // document has already been closed.
+            // Convert.ToInt32 throws if either property is missing or not a number, before the
+            // document is closed, so it stays open.
             var recomendations =
             proxy.GetBestRecommendation(Convert.ToInt32(sinfoId), Convert.ToInt32(sfolderId));
+            WordUtil.Application.ActiveDocument.Close(WdSaveOptions.wdDoNotSaveChanges);
 
             // If the bridge gives no response the original file is reopened; on any other result
             // the filed copy is opened.

@@ -90,7 +90,7 @@ namespace ZenraDex.Tests
                 host.Set("settings.txt", "taldaren.checkin.dialog", "False");
                 host.Click(host.CheckinCheckoutButton);
                 Assert.Equal(2, host.Shown.Count);
-                Assert.Equal(0, host.Word.Documents.Count);
+                Assert.Equal(editable.Replace('/', '\\'), host.Word.ActiveDocument.FullName);
                 Assert.False(File.Exists(host.StorePath("documents", "1", "1-1")));
             }
         }
