@@ -50,6 +50,12 @@ namespace TALDARENOfficeBridgeLibrary
             return values.TryGetValue(key, out value) ? value : string.Empty;
         }
 
+        /// <summary>Whether the server runs and matters.txt holds a matter with that info id.</summary>
+        internal static bool HasMatter(int infoId)
+        {
+            return Running && Read("matters.txt").ContainsKey(infoId.ToString());
+        }
+
         internal static Dictionary<string, string> Record(int documentId)
         {
             return Read("documents", documentId + ".txt");

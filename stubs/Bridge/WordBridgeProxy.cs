@@ -136,7 +136,7 @@ namespace TALDARENOfficeBridgeLibrary
         public List<Recommendation> GetBestRecommendation(int infoId, int folderId)
         {
             var recommendations = new List<Recommendation>();
-            if (Store.Running && Store.Read("matters.txt").ContainsKey(infoId.ToString()))
+            if (Store.HasMatter(infoId))
                 recommendations.Add(new Recommendation { InfoId = infoId, FolderId = folderId });
             return recommendations;
         }
@@ -152,7 +152,7 @@ namespace TALDARENOfficeBridgeLibrary
         /// </summary>
         internal static RecommendationFilingResult FileDocument(ref string fileName, Recommendation recommendation, string name)
         {
-            if (recommendation == null || !Store.Running || !Store.Read("matters.txt").ContainsKey(recommendation.InfoId.ToString()))
+            if (recommendation == null || !Store.HasMatter(recommendation.InfoId))
                 return RecommendationFilingResult.NoResponse;
             var documentId = Directory.GetFiles(Store.PathOf("documents"), "*.txt")
                 .Select(f => int.Parse(Path.GetFileNameWithoutExtension(f))).DefaultIfEmpty(0).Max() + 1;
