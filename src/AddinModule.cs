@@ -51,7 +51,7 @@ namespace ZenraDex
         private ADXCommandBarButton adxCommandBarFileAsButton;
         private ADXCommandBarButton adxCommandBarInsertFromLibraryButton;
         private ADXRibbonTab adxEvolveRibbonTab;
-        private ADXRibbonGroup adxRibbonGroup_7fd186eaa829456d8e41bc99f80dcccb;
+        private ADXRibbonGroup adxEvolveRibbonGroup;
         private ADXRibbonButton adxRibbonCheckinCheckoutButton;
         private ImageList imageList32x32;
         private ADXRibbonButton adxRibbonFileButton;
@@ -75,7 +75,7 @@ namespace ZenraDex
             this.adxCommandBarFileAsButton = new AddinExpress.MSO.ADXCommandBarButton(this.components);
             this.adxCommandBarInsertFromLibraryButton = new AddinExpress.MSO.ADXCommandBarButton(this.components);
             this.adxEvolveRibbonTab = new AddinExpress.MSO.ADXRibbonTab(this.components);
-            this.adxRibbonGroup_7fd186eaa829456d8e41bc99f80dcccb = new AddinExpress.MSO.ADXRibbonGroup(this.components);
+            this.adxEvolveRibbonGroup = new AddinExpress.MSO.ADXRibbonGroup(this.components);
             this.adxRibbonCheckinCheckoutButton = new AddinExpress.MSO.ADXRibbonButton(this.components);
             this.imageList32x32 = new System.Windows.Forms.ImageList(this.components);
             this.adxRibbonFileButton = new AddinExpress.MSO.ADXRibbonButton(this.components);
@@ -141,20 +141,20 @@ namespace ZenraDex
             // adxEvolveRibbonTab
             // 
             resources.ApplyResources(this.adxEvolveRibbonTab, "adxEvolveRibbonTab");
-            this.adxEvolveRibbonTab.Controls.Add(this.adxRibbonGroup_7fd186eaa829456d8e41bc99f80dcccb);
+            this.adxEvolveRibbonTab.Controls.Add(this.adxEvolveRibbonGroup);
             this.adxEvolveRibbonTab.Id = "adxRibbonTab_5852994a1bc84deba337c3e21946c720";
             this.adxEvolveRibbonTab.Ribbons = ((AddinExpress.MSO.ADXRibbons)(AddinExpress.MSO.ADXRibbons.msrWordDocument));
             // 
-            // adxRibbonGroup_7fd186eaa829456d8e41bc99f80dcccb
+            // adxEvolveRibbonGroup
             // 
-            resources.ApplyResources(this.adxRibbonGroup_7fd186eaa829456d8e41bc99f80dcccb, "adxRibbonGroup_7fd186eaa829456d8e41bc99f80dcccb");
-            this.adxRibbonGroup_7fd186eaa829456d8e41bc99f80dcccb.Controls.Add(this.adxRibbonCheckinCheckoutButton);
-            this.adxRibbonGroup_7fd186eaa829456d8e41bc99f80dcccb.Controls.Add(this.adxRibbonFileButton);
-            this.adxRibbonGroup_7fd186eaa829456d8e41bc99f80dcccb.Controls.Add(this.adxRibbonInsertFromLibraryButton);
-            this.adxRibbonGroup_7fd186eaa829456d8e41bc99f80dcccb.Controls.Add(this.costOnCheckInDropDown);
-            this.adxRibbonGroup_7fd186eaa829456d8e41bc99f80dcccb.Id = "adxRibbonGroup_7fd186eaa829456d8e41bc99f80dcccb";
-            this.adxRibbonGroup_7fd186eaa829456d8e41bc99f80dcccb.ImageTransparentColor = System.Drawing.Color.Transparent;
-            this.adxRibbonGroup_7fd186eaa829456d8e41bc99f80dcccb.Ribbons = ((AddinExpress.MSO.ADXRibbons)(AddinExpress.MSO.ADXRibbons.msrWordDocument));
+            resources.ApplyResources(this.adxEvolveRibbonGroup, "adxEvolveRibbonGroup");
+            this.adxEvolveRibbonGroup.Controls.Add(this.adxRibbonCheckinCheckoutButton);
+            this.adxEvolveRibbonGroup.Controls.Add(this.adxRibbonFileButton);
+            this.adxEvolveRibbonGroup.Controls.Add(this.adxRibbonInsertFromLibraryButton);
+            this.adxEvolveRibbonGroup.Controls.Add(this.costOnCheckInDropDown);
+            this.adxEvolveRibbonGroup.Id = "adxRibbonGroup_7fd186eaa829456d8e41bc99f80dcccb";
+            this.adxEvolveRibbonGroup.ImageTransparentColor = System.Drawing.Color.Transparent;
+            this.adxEvolveRibbonGroup.Ribbons = ((AddinExpress.MSO.ADXRibbons)(AddinExpress.MSO.ADXRibbons.msrWordDocument));
             // 
             // adxRibbonCheckinCheckoutButton
             // 
@@ -312,10 +312,10 @@ namespace ZenraDex
             WordUtil.SetButtonState();
         }
 
-        private void OnDocumentOpen(Document Doc)
+        private void OnDocumentOpen(Document doc)
         {
             // Opening a document starts its timer and pauses all others.
-            StartStopWatch(Doc.DocID);
+            StartStopWatch(doc.DocID);
         }
 
         private void StartStopWatch(int docID)
@@ -404,11 +404,10 @@ namespace ZenraDex
             }
             catch { }
 
-            var buttonState = WordStates.Checkin;
             // The mode comes from the toolbar button caption, compared case-insensitively with the
             // WordStates names; a caption matching neither Checkin nor Checkout makes the click do
             // nothing after the property reads above.
-            if (String.Compare(this.adxCommandBarCheckinCheckoutButton.Caption, buttonState.ToString(), true) == 0)
+            if (String.Compare(this.adxCommandBarCheckinCheckoutButton.Caption, WordStates.Checkin.ToString(), true) == 0)
             {
                 int documentId = WordUtil.DocumentId;
                 // A document id of -1 means the document has no stored practice information, so
@@ -433,21 +432,21 @@ namespace ZenraDex
                     dialogVersionTagText = currentDetail.Item1;
                     dialogStatusTagNumber = currentDetail.Item2;
 
-                    var checkinComment = new DocumentVersionCheckInDialog(documentStatuses, dialogVersionTagText, dialogStatusTagNumber);
-                    checkinComment.StartPosition = FormStartPosition.CenterParent;
+                    var checkinDialog = new DocumentVersionCheckInDialog(documentStatuses, dialogVersionTagText, dialogStatusTagNumber);
+                    checkinDialog.StartPosition = FormStartPosition.CenterParent;
 
                     // Cancelling the dialog returns before the save, so the document stays open
                     // and untouched.
-                    if (checkinComment.ShowDialog() != DialogResult.OK)
+                    if (checkinDialog.ShowDialog() != DialogResult.OK)
                     {
-                        checkinComment.Dispose();
+                        checkinDialog.Dispose();
                         return;
                     }
 
-                    dialogVersionTagText = checkinComment.Version;
-                    dialogMessageCommentText = checkinComment.Comment;
-                    dialogStatusTagNumber = checkinComment.Status;
-                    checkinComment.Dispose();
+                    dialogVersionTagText = checkinDialog.Version;
+                    dialogMessageCommentText = checkinDialog.Comment;
+                    dialogStatusTagNumber = checkinDialog.Status;
+                    checkinDialog.Dispose();
                 }
 
                 // The document is saved and then closed without saving, so the file on disk holds
@@ -535,10 +534,10 @@ namespace ZenraDex
                     MessageBox.Show(String.Format("An error occurred while attempting to checkin. Please ensure that {0} is currently running.", "Practice Evolve"));
                 }
             }
-            else if (String.Compare(adxCommandBarCheckinCheckoutButton.Caption, (buttonState = WordStates.Checkout).ToString(), true) == 0)
+            else if (String.Compare(adxCommandBarCheckinCheckoutButton.Caption, WordStates.Checkout.ToString(), true) == 0)
             {
-                var document_ID = WordUtil.DocumentId;
-                if (document_ID == -1)
+                var documentId = WordUtil.DocumentId;
+                if (documentId == -1)
                 {
                     MessageBox.Show(String.Format("Could not find the {0} information for this document", "Practice Evolve"));
                     return;
@@ -559,7 +558,7 @@ namespace ZenraDex
                 {
                     // filePath is passed by ref and may be replaced by the bridge with the
                     // checked-out file's path, which is then opened below.
-                    CheckinCheckoutResult result = proxy.Checkout(document_ID, fileLocation, ref filePath);
+                    CheckinCheckoutResult result = proxy.Checkout(documentId, fileLocation, ref filePath);
 
                     if (result == CheckinCheckoutResult.NoResponse)
                     {
@@ -567,7 +566,7 @@ namespace ZenraDex
                     }
                     else if (result == CheckinCheckoutResult.StaleData)
                     {
-                        MessageBox.Show(String.Format("Changes have been made to this document by another user."));
+                        MessageBox.Show("Changes have been made to this document by another user.");
                     }
                     else if (result == CheckinCheckoutResult.CantCheckoutSecurity)
                     {
@@ -627,7 +626,7 @@ namespace ZenraDex
             try
             {
                 var filePath = WordUtil.Application.ActiveDocument.FullName;
-                var fileLocaton = string.Empty;
+                var fileLocation = string.Empty;
                 var tempOutputParentDirectory = String.Format("{0}\\{1}", Path.GetTempPath(), Guid.NewGuid());
                 Directory.CreateDirectory(tempOutputParentDirectory);
 
@@ -650,7 +649,7 @@ namespace ZenraDex
                     }
                     else
                     {
-                        fileLocaton = tempOutputFileName;
+                        fileLocation = tempOutputFileName;
                     }
                 }
 
@@ -663,10 +662,10 @@ namespace ZenraDex
 
                 // A temp copy that stands in for a never-saved document is recorded in
                 // _cancelFiles so it can be removed if filing is cancelled.
-                if (fileLocaton != string.Empty)
+                if (fileLocation != string.Empty)
                 {
-                    fileLocaton = tempOutputFileName;
-                    _cancelFiles.Add(fileLocaton);
+                    fileLocation = tempOutputFileName;
+                    _cancelFiles.Add(fileLocation);
                 }
                 var fileTag = Path.GetFileName(tempOutputFileName);
 
@@ -689,7 +688,7 @@ namespace ZenraDex
                 }
 
 
-                Microsoft.Office.Core.DocumentProperties docProperties2 = WordUtil.Application.ActiveDocument.CustomDocumentProperties;
+                Microsoft.Office.Core.DocumentProperties customDocProperties = WordUtil.Application.ActiveDocument.CustomDocumentProperties;
 
                 var matterNumber = string.Empty;
                 var infoId = string.Empty;
@@ -697,7 +696,7 @@ namespace ZenraDex
 
                 try
                 {
-                    Microsoft.Office.Core.DocumentProperty docProperty = docProperties2["matternumber"];
+                    Microsoft.Office.Core.DocumentProperty docProperty = customDocProperties["matternumber"];
 
                     if (docProperty != null && !string.IsNullOrEmpty(Convert.ToString(docProperty.Value)))
                     {
@@ -707,7 +706,7 @@ namespace ZenraDex
                 catch (Exception ex) { }
                 try
                 {
-                    Microsoft.Office.Core.DocumentProperty docProperty = docProperties2["pe_infoid"];
+                    Microsoft.Office.Core.DocumentProperty docProperty = customDocProperties["pe_infoid"];
 
                     if (docProperty != null && !string.IsNullOrEmpty(Convert.ToString(docProperty.Value)))
                     {
@@ -717,7 +716,7 @@ namespace ZenraDex
                 catch (Exception ex) { }
                 try
                 {
-                    Microsoft.Office.Core.DocumentProperty docProperty = docProperties2["pe_folderid"];
+                    Microsoft.Office.Core.DocumentProperty docProperty = customDocProperties["pe_folderid"];
 
                     if (docProperty != null && !string.IsNullOrEmpty(Convert.ToString(docProperty.Value)))
                     {
@@ -749,7 +748,7 @@ namespace ZenraDex
 
                 // The temp copy is deleted only when the original file exists; a temp copy that is
                 // the only copy of the document is kept.
-                if (fileLocaton == string.Empty)
+                if (fileLocation == string.Empty)
                 {
                     try
                     {
@@ -770,7 +769,7 @@ namespace ZenraDex
                     // A document with no file on disk is reopened from its temp copy.
                     if (!File.Exists(filePath))
                     {
-                        filePath = fileLocaton;
+                        filePath = fileLocation;
                     }
 
                     WordUtil.Application.Documents.Open(filePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
@@ -779,7 +778,7 @@ namespace ZenraDex
                 {
                     if (!File.Exists(filePath))
                     {
-                        filePath = fileLocaton;
+                        filePath = fileLocation;
                     }
 
                     WordUtil.Application.Documents.Open(filePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
@@ -790,7 +789,7 @@ namespace ZenraDex
                 {
                     // A cancelled filing reopens the document; a never-saved one's temp copy is its
                     // only copy, so it is kept out of the cleanup and reopened.
-                    _cancelFiles.Remove(fileLocaton);
+                    _cancelFiles.Remove(fileLocation);
                     if (_cancelFiles.Count > 0)
                     {
                         foreach (var file in _cancelFiles)
@@ -807,7 +806,7 @@ namespace ZenraDex
                         _cancelFiles.Clear();
                     }
 
-                    WordUtil.Application.Documents.Open(File.Exists(filePath) ? filePath : fileLocaton, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                    WordUtil.Application.Documents.Open(File.Exists(filePath) ? filePath : fileLocation, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                     return;
                 }
 
@@ -982,7 +981,7 @@ namespace ZenraDex
             var proxy = new WordBridgeProxy();
 
             var filePath = WordUtil.Application.ActiveDocument.FullName;
-            var fileLocaton = string.Empty;
+            var fileLocation = string.Empty;
             // Unlike OnFileAsClicked, no separator is added here; this relies on Path.GetTempPath
             // ending in a backslash.
             var tempOutputParentDirectory = String.Format("{0}{1}", Path.GetTempPath(), Guid.NewGuid());
@@ -1001,7 +1000,7 @@ namespace ZenraDex
                 }
                 else
                 {
-                    fileLocaton = tempOutputFileName;
+                    fileLocation = tempOutputFileName;
                 }
             }
 
@@ -1009,21 +1008,21 @@ namespace ZenraDex
             tempOutputFileName = Directory.GetFiles(tempOutputParentDirectory)[0];
 
 
-            if (fileLocaton != string.Empty)
+            if (fileLocation != string.Empty)
             {
-                fileLocaton = tempOutputFileName;
-                _cancelFiles.Add(fileLocaton);
+                fileLocation = tempOutputFileName;
+                _cancelFiles.Add(fileLocation);
             }
 
 
-            Microsoft.Office.Core.DocumentProperties docProperties2 = WordUtil.Application.ActiveDocument.CustomDocumentProperties;
+            Microsoft.Office.Core.DocumentProperties customDocProperties = WordUtil.Application.ActiveDocument.CustomDocumentProperties;
 
             var sfolderId = string.Empty;
             var sinfoId = string.Empty;
 
             try
             {
-                Microsoft.Office.Core.DocumentProperty docProperty = docProperties2["matternumber"];
+                Microsoft.Office.Core.DocumentProperty docProperty = customDocProperties["matternumber"];
 
                 if (docProperty != null && !string.IsNullOrEmpty(Convert.ToString(docProperty.Value)))
                 {
@@ -1033,7 +1032,7 @@ namespace ZenraDex
             catch (Exception ex) { }
             try
             {
-                Microsoft.Office.Core.DocumentProperty docProperty = docProperties2["pe_infoid"];
+                Microsoft.Office.Core.DocumentProperty docProperty = customDocProperties["pe_infoid"];
 
                 if (docProperty != null && !string.IsNullOrEmpty(Convert.ToString(docProperty.Value)))
                 {
@@ -1043,7 +1042,7 @@ namespace ZenraDex
             catch (Exception ex) { }
             try
             {
-                Microsoft.Office.Core.DocumentProperty docProperty = docProperties2["pe_folderid"];
+                Microsoft.Office.Core.DocumentProperty docProperty = customDocProperties["pe_folderid"];
 
                 if (docProperty != null && !string.IsNullOrEmpty(Convert.ToString(docProperty.Value)))
                 {
@@ -1054,13 +1053,13 @@ namespace ZenraDex
 
             // Convert.ToInt32 throws if either property is missing or not a number, before the
             // document is closed, so it stays open.
-            var recomendations =
+            var recommendations =
             proxy.GetBestRecommendation(Convert.ToInt32(sinfoId), Convert.ToInt32(sfolderId));
             WordUtil.Application.ActiveDocument.Close(WdSaveOptions.wdDoNotSaveChanges);
 
             // If the bridge gives no response the original file is reopened; on any other result
             // the filed copy is opened.
-            if (proxy.AcceptRecommendation(ref tempOutputFileName, recomendations.FirstOrDefault()) == RecommendationFilingResult.NoResponse)
+            if (proxy.AcceptRecommendation(ref tempOutputFileName, recommendations.FirstOrDefault()) == RecommendationFilingResult.NoResponse)
             {
                 WordUtil.Application.Documents.Open(filePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
             }
@@ -1095,7 +1094,7 @@ namespace ZenraDex
 
 
             var filePath = WordUtil.Application.ActiveDocument.FullName;
-            var fileLocaton = string.Empty;
+            var fileLocation = string.Empty;
             var tempOutputParentDirectory = String.Format("{0}{1}", Path.GetTempPath(), Guid.NewGuid());
             Directory.CreateDirectory(tempOutputParentDirectory);
 
@@ -1112,7 +1111,7 @@ namespace ZenraDex
                 }
                 else
                 {
-                    fileLocaton = tempOutputFileName;
+                    fileLocation = tempOutputFileName;
                 }
             }
 
@@ -1120,10 +1119,10 @@ namespace ZenraDex
             tempOutputFileName = Directory.GetFiles(tempOutputParentDirectory)[0];
 
 
-            if (fileLocaton != string.Empty)
+            if (fileLocation != string.Empty)
             {
-                fileLocaton = tempOutputFileName;
-                _cancelFiles.Add(fileLocaton);
+                fileLocation = tempOutputFileName;
+                _cancelFiles.Add(fileLocation);
             }
 
 
